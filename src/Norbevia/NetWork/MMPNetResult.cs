@@ -1,0 +1,22 @@
+using NorbeviaUnityPay;
+
+using Norbevia.Comm.NetCore;
+
+namespace Norbevia.NetWork
+{
+	class MMPNetResult : MNetResult
+	{
+		public const string TAG = "MCommNetResult";
+
+		public string MpJson{ set; get; }
+
+		public override void ParseResponse (string response)
+		{
+			ULog.Log (TAG, "MP NetResponseData: " + response);
+			if (response != null && response.Length > 0) {
+				ResultCode = 0;
+			}
+			MpJson = response;
+		}
+	}
+}
