@@ -1,9 +1,7 @@
 using NorbeviaUnityPay;
 
 using Norbevia.Comm.Debug;
-using Norbevia.Comm.Utils;
 using Norbevia.NetWork;
-using Norbevia.NetWork.ReProvide;
 using Norbevia.UnityPay;
 
 

@@ -5,7 +5,6 @@ using Norbevia.Channel;
 using Norbevia.Comm;
 
 using Norbevia.NetWork;
-using Norbevia.NetWork.ReProvide;
 using UnityEngine;
 
 namespace Norbevia.Model

@@ -4,8 +4,6 @@ using System.Linq;
 
 using Norbevia.Comm;
 using Norbevia.Comm.Debug;
-using Norbevia.Comm.NetCore;
-using Norbevia.Comm.Utils;
 using Norbevia.NetWork;
 
 using NorbeviaUnityPay;

@@ -1,6 +1,4 @@
 using Norbevia.Comm;
-using Norbevia.Comm.NetCore;
-using Norbevia.Comm.Utils;
 
 using NorbeviaUnityPay;
 

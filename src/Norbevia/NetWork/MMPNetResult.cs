@@ -1,6 +1,5 @@
 using NorbeviaUnityPay;
 
-using Norbevia.Comm.NetCore;
 
 namespace Norbevia.NetWork
 {

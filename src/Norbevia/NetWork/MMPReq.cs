@@ -3,7 +3,6 @@ using UnityEngine;
 using NorbeviaUnityPay;
 
 using Norbevia.Comm;
-using Norbevia.Comm.NetCore;
 using Norbevia.Model;
 using Norbevia.NetWork;
 using Norbevia.UnityPay;

@@ -47,13 +47,12 @@ namespace Norbevia.UnityPay
             {
                 foreach (int num in this.productsInCart.Values)
                 {
-                    result = num + ",";
+                    result += (num + ",");
                 }
-                return "";
             }
             else if (result.Length == 0 && !String.IsNullOrEmpty(productId))
             {
-                return "1,";
+                result = "1,";
             }
             return result.Substring(0, result.Length > 0 ? result.Length - 1 : 0);
         }
@@ -77,7 +76,7 @@ namespace Norbevia.UnityPay
         #region Public Method
         public void SetLogEnable(bool enable)
         {
-            ULog.setLevel(ULog.Level.Log);
+            ULog.setLevel(enable ? ULog.Level.Log : ULog.Level.Error);
         }
 
         public void Initialize(string idc, string env, APNorbeviaInitRequest req, NorbeviaReprovideCallback callback)
