@@ -27,7 +27,12 @@ namespace Norbevia.Tests
 
 		public string Domain
 		{
-			get { return new Uri(Backend.App.Urls.First()).Authority; }
+			get { return DomainOf(Backend); }
+		}
+
+		public static string DomainOf(Backend backend)
+		{
+			return new Uri(backend.App.Urls.First()).Authority;
 		}
 
 		public void Dispose()

@@ -65,7 +65,7 @@ namespace Norbevia.Tests
 		public void ProvideErrorWhenTheBackendIsGoneAfterTheOrder()
 		{
 			Backend gone = Backend.Start(new[] { "--urls", "http://127.0.0.1:0" });
-			INorbeviaPayService service = game.Start(new System.Uri(System.Linq.Enumerable.First(gone.App.Urls)).Authority);
+			INorbeviaPayService service = game.Start(BackendFixture.DomainOf(gone));
 			SuperSDK.getInstance().SetPaid(true);
 			try
 			{
