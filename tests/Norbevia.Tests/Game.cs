@@ -56,6 +56,7 @@ namespace Norbevia.Tests
 		public List<Dictionary<string, string>> Infos = new List<Dictionary<string, string>>();
 		public List<APNorbeviaResponse> Pays = new List<APNorbeviaResponse>();
 		public int LoginExpired;
+		public System.Action AfterPay;
 
 		public const string AppExtends = "price=0.99&productName=Gem Pack&productDesc=100 gems&pointRate=100&pointName=Gems&orderTitle=Gems";
 
@@ -87,7 +88,7 @@ namespace Norbevia.Tests
 		}
 
 		public void OnNorbeviaReprovideFinished(Dictionary<string, string> result) { Reprovides.Add(result); }
-		public void OnNorbeviaPayFinished(APNorbeviaResponse result) { Pays.Add(result); }
+		public void OnNorbeviaPayFinished(APNorbeviaResponse result) { Pays.Add(result); AfterPay?.Invoke(); }
 		public void OnNorbeviaLoginExpired() { LoginExpired++; }
 		public void OnNorbeviaGetProdcut(Dictionary<string, string> result) { Products.Add(result); }
 		public void OnNorbeviaGetInfoFinished(Dictionary<string, string> result) { Infos.Add(result); }

@@ -49,6 +49,21 @@ namespace Norbevia.Tests
 		}
 
 		[Fact]
+		public void PayStartedWhenAnotherEndsKeepsItsOwnOrder()
+		{
+			APNorbeviaGameRequest req = Game.Fill(new APNorbeviaGameRequest());
+			req.productId = "";
+			INorbeviaPayService service = game.Start(backend.Domain);
+			service.Pay(req, game);
+			service.Pay(req, game);
+			game.AfterPay = () => { if (game.Pays.Count == 2) service.Pay(req, game); };
+
+			MonoBehaviour.RunCoroutines();
+
+			Assert.Equal(3, game.Pays.Count);
+		}
+
+		[Fact]
 		public void ExpiredLoginOnOrderReachesOnNorbeviaLoginExpired()
 		{
 			APNorbeviaGameRequest req = Game.Fill(new APNorbeviaGameRequest());

@@ -77,7 +77,7 @@ namespace Norbevia.Comm
 		{
 			if (!string.IsNullOrEmpty (data)) {
 				byte[] bytes = Convert.FromBase64String (data);
-				return Encoding.Default.GetString (bytes);
+				return Encoding.UTF8.GetString (bytes);
 			}
 
 			return ""; 
@@ -106,7 +106,7 @@ namespace Norbevia.Comm
 					if (!string.IsNullOrEmpty (kvInfo)) {
 						string[] kvSequence = kvInfo.Split ('&');
 						for (int i = 0; i < kvSequence.Length; i++) {
-							string[] kv = kvSequence [i].Split ('=');
+							string[] kv = kvSequence [i].Split (new char[] { '=' }, 2);
 							dict [kv [0]] = kv [1];
 						}
 					}

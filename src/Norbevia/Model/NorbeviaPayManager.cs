@@ -17,6 +17,8 @@ namespace Norbevia.Model
 
 		System.Collections.Generic.Dictionary <int,NorbeviaOrder> orders = new System.Collections.Generic.Dictionary<int, NorbeviaOrder> ();
 
+		int lastOrderKey = 0;
+
 		public void Init ()
 		{
 			channelHelper = new ChannelHelper ();
@@ -129,7 +131,7 @@ namespace Norbevia.Model
 		int GenerateOrderKey ()
 		{
 			if (orders != null) {
-				return orders.Count + 1;
+				return ++lastOrderKey;
 			}
 			return 0;
 		}

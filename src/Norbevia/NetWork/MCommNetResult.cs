@@ -126,7 +126,7 @@ namespace Norbevia.NetWork
 		{
 			if (!string.IsNullOrEmpty (jOrderInfo)) {
 				JSONNode rspJson = JSON.Parse (jOrderInfo);
-				ULog.Log ("Order", rspJson.ToString ());
+				ULog.Log ("Order", jOrderInfo);
 				if (rspJson != null) {
 
 					OrderInfo = rspJson ["order_info"];
