@@ -28,8 +28,6 @@ namespace Norbevia.Comm {
     /// null, AsObject null, Value "".
     /// </summary>
     public abstract class JSONNode {
-        public abstract JSONNodeType Tag { get; }
-
         // The text of a string, number or boolean; "" for the others.
         public virtual string Value {
             get { return ""; }
@@ -76,10 +74,6 @@ namespace Norbevia.Comm {
         List<string> keys = new List<string>();
         Dictionary<string, JSONNode> members = new Dictionary<string, JSONNode>();
 
-        public override JSONNodeType Tag {
-            get { return JSONNodeType.Object; }
-        }
-
         public override JSONNode this[string key] {
             get {
                 JSONNode node;
@@ -113,10 +107,6 @@ namespace Norbevia.Comm {
 
         public JSONString(string text) {
             this.text = text ?? "";
-        }
-
-        public override JSONNodeType Tag {
-            get { return JSONNodeType.String; }
         }
 
         public override string Value {
@@ -154,10 +144,6 @@ namespace Norbevia.Comm {
     class JSONArray : JSONNode {
         internal List<JSONNode> items = new List<JSONNode>();
 
-        public override JSONNodeType Tag {
-            get { return JSONNodeType.Array; }
-        }
-
         internal override void Write(StringBuilder text) {
             text.Append('[');
             for (int i = 0; i < items.Count; i++) {
@@ -180,10 +166,6 @@ namespace Norbevia.Comm {
         public JSONLiteral(JSONNodeType tag, string raw) {
             this.tag = tag;
             this.raw = raw;
-        }
-
-        public override JSONNodeType Tag {
-            get { return tag; }
         }
 
         public override string Value {
