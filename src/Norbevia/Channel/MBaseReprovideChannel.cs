@@ -3,7 +3,7 @@ using NorbeviaUnityPay;
 
 namespace Norbevia.Channel {
 	/// <summary>
-	/// Re-delivery of a channel's unfinished bills; ReprovideNetOberver drives it through the
+	/// Re-delivery of a channel's unfinished bills; ReprovideNetObserver drives it through the
 	/// steps that the channel fills.
 	/// </summary>
 	public abstract class MBaseReprovideChannel {

@@ -71,10 +71,10 @@ namespace Norbevia.Channel {
 	/// Re-delivery observer: except for expired login, every outcome is parsed and the queue moves
 	/// on.
 	/// </summary>
-	class ReprovideNetOberver : IMNetObserver {
+	class ReprovideNetObserver : IMNetObserver {
 		private MBaseReprovideChannel channel;
 
-		public ReprovideNetOberver(MBaseReprovideChannel _channel) {
+		public ReprovideNetObserver(MBaseReprovideChannel _channel) {
 			channel = _channel;
 		}
 

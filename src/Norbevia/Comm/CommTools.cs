@@ -28,7 +28,7 @@ namespace Norbevia.Comm
 			return WWW.EscapeURL (data);
 		}
 
-		public static string GZipComporess (string data)
+		public static string GZipCompress (string data)
 		{
 			string ret;
 			if (string.IsNullOrEmpty (data)) {

@@ -9,7 +9,7 @@ namespace Norbevia.Model
 	{
 		public const string TAG = "ChannelHelper";
 
-		public const string CHANNEL_NAME_PREFIXE = "Norbevia.Channel.";
+		public const string CHANNEL_NAME_PREFIX = "Norbevia.Channel.";
 		public const string SUFFIX_PAY = ".PayChannel";
 		public const string SUFFIX_REPROVIDE = ".ReprovideChannel";
 		public const string SUFFIX_PRODUCT_INFO = ".ProductInfoChannel";
@@ -29,7 +29,7 @@ namespace Norbevia.Model
 		{
 			string replace = channelName.Replace ('_', '.');
 			string pathname = replace.Replace ("os.", "").ToLower ();
-			string path = CHANNEL_NAME_PREFIXE + pathname + suffix;
+			string path = CHANNEL_NAME_PREFIX + pathname + suffix;
 			ULog.Log (TAG, "Path: " + path);
 			return path;
 		}

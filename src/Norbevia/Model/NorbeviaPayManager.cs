@@ -87,9 +87,9 @@ namespace Norbevia.Model
 			
 		public void GlobalLoad ()
 		{
-			System.Collections.Generic.List<MBaseGlobalLoad> loadChanel = channelHelper.GetGlobalLoadChannel ();
-			if (loadChanel != null && loadChanel.Count > 0) {
-				foreach (MBaseGlobalLoad channel in loadChanel) {
+			System.Collections.Generic.List<MBaseGlobalLoad> loadChannel = channelHelper.GetGlobalLoadChannel ();
+			if (loadChannel != null && loadChannel.Count > 0) {
+				foreach (MBaseGlobalLoad channel in loadChannel) {
 					channel.Load ();
 				}
 			}

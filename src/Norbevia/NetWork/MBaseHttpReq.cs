@@ -35,7 +35,7 @@ namespace Norbevia.NetWork
 		public abstract void OnNetError(string errInfo);
 
 		//构造url和post参数
-		public abstract string SetURL();
+		public abstract string GetURL();
 		public abstract void ConstructParam();
 
 
@@ -71,7 +71,7 @@ namespace Norbevia.NetWork
 			string postData = CommTools.Map2String(this.postParam);
 			byte[] body = System.Text.Encoding.UTF8.GetBytes(postData);
 			
-			www = new WWW(SetURL(),body,headers);
+			www = new WWW(GetURL(),body,headers);
 			ULog.Log(TAG, "requestData: "+postData);
 			yield return www;
 			// Only transport errors are retried. An empty response body fails straight away.

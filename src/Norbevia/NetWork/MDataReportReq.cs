@@ -12,7 +12,7 @@ namespace Norbevia.NetWork
 
 		public string ReportData { get; set; }
 
-		public override string SetURL ()
+		public override string GetURL ()
 		{
 			string cgi = string.Format(CGI, DC.OfferId);
 			string url = "http://" + DOMAIN + cgi;
@@ -33,7 +33,7 @@ namespace Norbevia.NetWork
 		public override void ConstructParam ()
 		{
 			if (!string.IsNullOrEmpty (ReportData)) {
-				string compressed = CommTools.GZipComporess (ReportData);
+				string compressed = CommTools.GZipCompress (ReportData);
 				string encoded = CommTools.URLEncode (compressed);
 				if (!string.IsNullOrEmpty (encoded) && encoded.Length < ReportData.Length) {
 					postParam ["t"] = "g";

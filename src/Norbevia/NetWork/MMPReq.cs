@@ -19,7 +19,7 @@ namespace Norbevia.NetWork
 
 		public APNorbeviaBaseRequest NorbeviaRequest{ set; get; }
 
-		public override string SetURL ()
+		public override string GetURL ()
 		{
 			string cgi = string.Format (CGI, NorbeviaRequest.offerId);
 			string url = HttpReqType + DC.NetCfg.GetDomain () + cgi;

@@ -159,7 +159,7 @@ namespace Norbevia.NetWork
 			}
 		}
 
-		public override string SetURL ()
+		public override string GetURL ()
 		{
 			string serviceStr = string.Format(COMM_FCG,this.NorbeviaRequest.offerId);
             string url = this.HttpReqType + DC.NetCfg.GetDomain() + serviceStr;
