@@ -1,5 +1,6 @@
 namespace Norbevia.Channel
 {
+    using Norbevia.Comm;
     using Norbevia.NetWork;
 
     /// <summary>
@@ -31,16 +32,15 @@ namespace Norbevia.Channel
             }
             switch (result.ResultCode)
             {
-                case 0:
+                case NetRetCode.OK:
                     // The order result is stored before success is reported, so the channel's
                     // OrderRes is in place when NotifyOrderSucc runs.
                     this.SaveOrderResult(result);
                     this.channel.NotifyOrderSucc();
                     break;
 
-                // A result code of 0x3fa is reported as an expired login rather than as an order
-                // error.
-                case 0x3fa:
+                // An expired login is reported as such rather than as an order error.
+                case NetRetCode.LOG_INVALID:
                     this.channel.NotifyLogInvalid();
                     break;
 
@@ -64,40 +64,39 @@ namespace Norbevia.Channel
             // unchanged.
             if (result is MCommNetResult)
             {
-                Norbevia.Comm.JSONObject aJSON;
-                MCommNetResult result2 = (MCommNetResult) result;
-                OrderResult result3 = new OrderResult {
-                    BillNo = result2.BillNo,
-                    MInfo = result2.Info,
-                    CurrencyAmt = result2.CurrencyAmt,
-                    Currency = result2.CurrencyType,
-                    OfferName = result2.OfferName,
-                    ProductName = result2.ProductName,
-                    Num = result2.Num
+                MCommNetResult commResult = (MCommNetResult) result;
+                OrderResult orderResult = new OrderResult {
+                    BillNo = commResult.BillNo,
+                    MInfo = commResult.Info,
+                    CurrencyAmt = commResult.CurrencyAmt,
+                    Currency = commResult.CurrencyType,
+                    OfferName = commResult.OfferName,
+                    ProductName = commResult.ProductName,
+                    Num = commResult.Num
                 };
                 // Without a request, PayInfo is left unset while OrderRes is still replaced.
                 if (this.channel.request != null)
                 {
-                    aJSON = new Norbevia.Comm.JSONObject();
-                    aJSON.Add("offerid", new Norbevia.Comm.JSONString(this.channel.request.offerId));
-                    aJSON.Add("productid", new Norbevia.Comm.JSONString(this.channel.request.productId));
-                    aJSON.Add("productname", new Norbevia.Comm.JSONString(result3.ProductName));
-                    aJSON.Add("paychannel", new Norbevia.Comm.JSONString(this.channel.request.payChannel));
+                    JSONObject payInfo = new JSONObject();
+                    payInfo.Add("offerid", new JSONString(this.channel.request.offerId));
+                    payInfo.Add("productid", new JSONString(this.channel.request.productId));
+                    payInfo.Add("productname", new JSONString(orderResult.ProductName));
+                    payInfo.Add("paychannel", new JSONString(this.channel.request.payChannel));
                     // Price and currency come from OrderParam, not from the server reply; without
                     // it both are written as empty strings so the keys are always present.
                     if (this.channel.OrderParam != null)
                     {
-                        aJSON.Add("price", new Norbevia.Comm.JSONString(this.channel.OrderParam.PayAmt));
-                        aJSON.Add("currency", new Norbevia.Comm.JSONString(this.channel.OrderParam.PayCurrency));
+                        payInfo.Add("price", new JSONString(this.channel.OrderParam.PayAmt));
+                        payInfo.Add("currency", new JSONString(this.channel.OrderParam.PayCurrency));
                     }
                     else
                     {
-                        aJSON.Add("price", new Norbevia.Comm.JSONString(""));
-                        aJSON.Add("currency", new Norbevia.Comm.JSONString(""));
+                        payInfo.Add("price", new JSONString(""));
+                        payInfo.Add("currency", new JSONString(""));
                     }
-                    result3.PayInfo = aJSON.ToString();
+                    orderResult.PayInfo = payInfo.ToString();
                 }
-                this.channel.OrderRes = result3;
+                this.channel.OrderRes = orderResult;
             }
         }
     }
