@@ -28,21 +28,21 @@ namespace NorbeviaUnityPay
 			// Log messages print only when the level is None or Log.
 			if(level>Level.Log)
 				return;
-			Debug.Log("TencentPay : "+tag+"||"+message);
+			Debug.Log(header+tag+"||"+message);
 		}
 		
 		public static void LogWarning(string tag,string message)
 		{
 			if(level>Level.Warning)
 				return;
-			Debug.LogWarning("TencentPay : "+tag+"||"+message);
+			Debug.LogWarning(header+tag+"||"+message);
 		}
 		
 		public static void LogError(string tag,string message)
 		{
 			if(level>Level.Error)
 				return;
-			Debug.LogError("TencentPay : "+tag+"||"+message);
+			Debug.LogError(header+tag+"||"+message);
 		}
 		
 		/// <summary>
@@ -63,7 +63,7 @@ namespace NorbeviaUnityPay
 					// The second argument of Substring is a length, not an end index, so the last
 					// piece is trimmed to what remains.
 					int pos2 = (pos1+maxCount) > len ? len-pos1 : maxCount;
-					Debug.Log("TencentPay : "+message.Substring(pos1,pos2));
+					Debug.Log(header+message.Substring(pos1,pos2));
 					pos = pos + maxCount;
 				}
 			}

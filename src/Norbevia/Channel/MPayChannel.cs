@@ -22,15 +22,15 @@ namespace Norbevia.Channel {
 			// error handler.
 			SaveProvideResult(result);
 			switch (result.ResultCode) {
-			case 0:
+			case NetRetCode.OK:
 				channel.NotifyProvideSucc();
 				break;
 			// Code 1018 is treated as an expired login, not a delivery error.
-			case 1018:
+			case NetRetCode.LOG_INVALID:
 				channel.NotifyLogInvalid();
 				break;
 			default:
-				channel.NotifyProvideErr("-1", result.ResultMsg);
+				channel.NotifyProvideErr(APNorbeviaResultCode.RET_ERROR, result.ResultMsg);
 				break;
 			}
 		}
@@ -40,7 +40,7 @@ namespace Norbevia.Channel {
 		/// </summary>
 		public void OnError(MNetResult result) {
 			if(channel != null) {
-				channel.NotifyProvideErr("-1", result.ResultMsg);
+				channel.NotifyProvideErr(APNorbeviaResultCode.RET_ERROR, result.ResultMsg);
 			}
 		}
 
@@ -58,8 +58,8 @@ namespace Norbevia.Channel {
 				rst.VerifyRes = commRst.VerifyRes;
 				// Codes 5017 and 1138 flag the result as an error consume; only MCommNetResult
 				// results are stored at all.
-				if (commRst.ResultCode == 5017
-					|| commRst.ResultCode == 1138) {
+				if (commRst.ResultCode == NetRetCode.ERROR_5017
+					|| commRst.ResultCode == NetRetCode.ERROR_1138) {
 					rst.IsErrorConsume = true;
 				}
 				channel.ProvideRes = rst;
@@ -83,7 +83,7 @@ namespace Norbevia.Channel {
 				return;
 			}
 			switch(result.ResultCode) {
-			case 1018:
+			case NetRetCode.LOG_INVALID:
 				channel.LoginInvalid();
 				break;
 			default:

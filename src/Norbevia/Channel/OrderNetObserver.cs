@@ -2,6 +2,7 @@ namespace Norbevia.Channel
 {
     using Norbevia.Comm;
     using Norbevia.NetWork;
+    using NorbeviaUnityPay;
 
     /// <summary>
     /// Receives the outcome of the order request and forwards it to the owning pay channel; every
@@ -20,7 +21,7 @@ namespace Norbevia.Channel
         {
             if (this.channel != null)
             {
-                this.channel.NotifyOrderErr("-1", result.ResultMsg);
+                this.channel.NotifyOrderErr(APNorbeviaResultCode.RET_ERROR, result.ResultMsg);
             }
         }
 
@@ -45,7 +46,7 @@ namespace Norbevia.Channel
                     break;
 
                 default:
-                    this.channel.NotifyOrderErr("-1", result.ResultMsg);
+                    this.channel.NotifyOrderErr(APNorbeviaResultCode.RET_ERROR, result.ResultMsg);
                     break;
             }
         }

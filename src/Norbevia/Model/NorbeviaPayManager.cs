@@ -40,7 +40,7 @@ namespace Norbevia.Model
 			} 
 			else 
 			{
-				callback.OnNorbeviaPayFinished (new APNorbeviaResponse("-1", "channel not support!"));
+				callback.OnNorbeviaPayFinished (new APNorbeviaResponse(APNorbeviaResultCode.RET_ERROR, "channel not support!"));
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace Norbevia.Model
 			else 
 			{
 				System.Collections.Generic.Dictionary<string,string> res = new System.Collections.Generic.Dictionary<string,string>();
-				res["resultCode"] = "-1";
+				res["resultCode"] = APNorbeviaResultCode.RET_ERROR;
 				res["resultMsg"] = "ReProvide Channel Is Empty.";
 				callback.OnNorbeviaReprovideFinished (res);
 			}
@@ -79,7 +79,7 @@ namespace Norbevia.Model
 				DC.Reporter.Insert (MConstant.UNITY_ENTER_PRODUCTINFO, channel);
 			} else {
 				System.Collections.Generic.Dictionary<string,string> res = new System.Collections.Generic.Dictionary<string,string>();
-				res["resultCode"] = "-1";
+				res["resultCode"] = APNorbeviaResultCode.RET_ERROR;
 				res["resultMsg"] = "GetProductInfo Channel Is Empty.";
 				callback.OnNorbeviaGetProdcut(res);
 			}

@@ -67,7 +67,7 @@ namespace Norbevia.NetWork
 		void ParseGetKey (JSONObject keyInfo)
 		{
 			int retCode = (int)keyInfo ["ret"];
-			if (retCode == 0) {
+			if (retCode == NetRetCode.OK) {
 				string keyData = keyInfo ["key_info"].Value;
 				int keyDataLen = keyInfo ["key_info_len"].AsInt;
 				string plainKeyData = CommTools.AESDecrypt (keyData, DC.BaseKey);
@@ -86,7 +86,7 @@ namespace Norbevia.NetWork
 		void ParseOrder (JSONObject orderInfo)
 		{
 			ResultCode = (int)orderInfo ["ret"];
-			if (ResultCode == 0) {
+			if (ResultCode == NetRetCode.OK) {
 				string encodeData = (string)orderInfo ["rsp_msg"];
 				HandleOrderData (DecryptResponseStr (encodeData));
 			} else {
@@ -97,10 +97,10 @@ namespace Norbevia.NetWork
 		void ParseProvide (JSONObject provideInfo)
 		{
 			ResultCode = (int)provideInfo ["ret"];
-			if (ResultCode == 0) {
+			if (ResultCode == NetRetCode.OK) {
 				HandleProvideData (provideInfo);
 			} else {
-				if (ResultCode == 1138 || ResultCode == 5017) { // 支付结果未知或成功
+				if (ResultCode == NetRetCode.ERROR_1138 || ResultCode == NetRetCode.ERROR_5017) { // 支付结果未知或成功
 					HandleProvideData (provideInfo);
 				}
 				ResultMsg = (string)provideInfo ["msg"];
@@ -110,7 +110,7 @@ namespace Norbevia.NetWork
 		void ParseInfo (JSONObject info)
 		{
 			ResultCode = (int)info ["ret"];
-			if (ResultCode == 0) {
+			if (ResultCode == NetRetCode.OK) {
 				JSONObject mpInfo = info ["mp_info"].AsObject;
 				if (!string.IsNullOrEmpty ((string)mpInfo ["buycurrency"])) {
 					MallMpInfo = mpInfo.ToString ();

@@ -13,7 +13,7 @@ namespace Norbevia.NetWork
 		{
 			ULog.Log (TAG, "MP NetResponseData: " + response);
 			if (response != null && response.Length > 0) {
-				ResultCode = 0;
+				ResultCode = NetRetCode.OK;
 			}
 			MpJson = response;
 		}

@@ -43,7 +43,7 @@ namespace Norbevia.NetWork
 			if (NetResult == null || NetObserver == null) {
 				ULog.LogError (_TAG, "NetResult or NetObserver is null!");
 			} else {
-				NetResult.ResultCode = -1;
+				NetResult.ResultCode = NetRetCode.ERROR;
 				NetResult.ResultMsg = errInfo;
 
 				NetObserver.OnError (NetResult);

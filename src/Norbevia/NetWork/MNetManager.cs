@@ -41,7 +41,7 @@ namespace Norbevia.NetWork
 			commHttpsPost.NorbeviaRequest = request;
 			commHttpsPost.NetObserver = observer;
 			commHttpsPost.NetResult = new MCommNetResult();
-			commHttpsPost.CMD = "order";
+			commHttpsPost.CMD = MConstant.CMD_ORDER;
 			commHttpsPost.StartRequest();
 		}
 		
@@ -72,7 +72,7 @@ namespace Norbevia.NetWork
 			commHttpsPost.NorbeviaRequest = request;
 			commHttpsPost.NetObserver = observer;
 			commHttpsPost.NetResult = new MCommNetResult();
-			commHttpsPost.CMD = "provide";
+			commHttpsPost.CMD = MConstant.CMD_PROVIDE;
 			commHttpsPost.StartRequest();
 		}
 		
@@ -106,10 +106,10 @@ namespace Norbevia.NetWork
 		public void GetShortOpenId(APNorbeviaBaseRequest request,NorbeviaGetInfoCallback callback){
 			GameObject gameObject = new GameObject();
 			MCommHttpsPost commHttpsPost = gameObject.AddComponent<MCommHttpsPost>();
-			commHttpsPost.CMD = "info";
-			commHttpsPost.InfoType = "get_short_openid";
+			commHttpsPost.CMD = MConstant.CMD_INFO;
+			commHttpsPost.InfoType = MConstant.MP_SHORT_OPENID;
 			commHttpsPost.NorbeviaRequest = request;
-			commHttpsPost.NetObserver = new MPObserver("get_short_openid",callback);
+			commHttpsPost.NetObserver = new MPObserver(MConstant.MP_SHORT_OPENID,callback);
 			commHttpsPost.NetResult = new MCommNetResult();
 			commHttpsPost.StartRequest();
 		}
@@ -118,7 +118,7 @@ namespace Norbevia.NetWork
 		public void GetMpInfo(APNorbeviaBaseRequest request,NorbeviaGetInfoCallback callback){
 			GameObject gameObject  = new GameObject();
 			MMPReq mpReq = gameObject.AddComponent<MMPReq>();
-			mpReq.ReqType = "mp";
+			mpReq.ReqType = MConstant.MP_INFO;
 			mpReq.NorbeviaRequest = request;
 			mpReq.NetObserver = new MPObserver("mp_info",callback);
 			mpReq.NetResult = new MMPNetResult();
@@ -145,7 +145,7 @@ namespace Norbevia.NetWork
 			{
 				// A ResultCode of 0 counts as success. Its payload depends on the concrete result
 				// type.
-				if(result.ResultCode == 0)
+				if(result.ResultCode == NetRetCode.OK)
 				{
 					if(result is MCommNetResult)
 					{
@@ -189,7 +189,7 @@ namespace Norbevia.NetWork
 		
 		private string ErrorMidInfo()
 		{
-			if("get_short_openid".Equals(reqType))
+			if(MConstant.MP_SHORT_OPENID.Equals(reqType))
 			{
 				return "Short OpenId";
 			}

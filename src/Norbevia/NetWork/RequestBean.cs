@@ -222,11 +222,11 @@ namespace Norbevia.NetWork
 			// "order|get_key", and an empty CMD becomes "get_key".
 			if(string.IsNullOrEmpty(this.CMD))
 			{
-				this.CMD+="get_key";
+				this.CMD+=MConstant.CMD_GET_KEY;
         	}
-			else if(!this.CMD.Contains("get_key"))
+			else if(!this.CMD.Contains(MConstant.CMD_GET_KEY))
 			{
-				this.CMD+="|get_key";
+				this.CMD+="|"+MConstant.CMD_GET_KEY;
 			}
 			
             this.postParam["get_key_type"] = "secret";
@@ -294,13 +294,13 @@ namespace Norbevia.NetWork
 			map["wf_info"]=CommTools.URLEncode(this.WfInfo());
 			
 			// producttype is sent only for subscription orders.
-			if(this.CMD.Contains("order") && this.NorbeviaRequest is APNorbeviaSubscribeRequest)
+			if(this.CMD.Contains(MConstant.CMD_ORDER) && this.NorbeviaRequest is APNorbeviaSubscribeRequest)
 			{
 				APNorbeviaSubscribeRequest subReq = (APNorbeviaSubscribeRequest)this.NorbeviaRequest;
 				map["producttype"] = subReq.autoPay ? "2":"0";
 			}
 			
-			if(this.CMD.Contains("provide"))
+			if(this.CMD.Contains(MConstant.CMD_PROVIDE))
 			{
 				if(!String.IsNullOrEmpty(this.billno))
 				{

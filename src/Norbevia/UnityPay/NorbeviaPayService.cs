@@ -87,7 +87,7 @@ namespace Norbevia.UnityPay
         public void Initialize(string idc, string env, string idcInfo, APNorbeviaInitRequest req, NorbeviaReprovideCallback callback)
         {
             // The API call is recorded before validation, so rejected calls are reported too.
-            DC.Reporter.Insert("unity.api.call", "Initialize");
+            DC.Reporter.Insert(MConstant.UNITY_API_CALL, "Initialize");
 
             if (String.IsNullOrEmpty(idc) || String.IsNullOrEmpty(env))
             {
@@ -118,7 +118,7 @@ namespace Norbevia.UnityPay
         public void Pay(APNorbeviaBasePayRequest req, NorbeviaPayCallback callback)
         {
             UnityEngine.Debug.Log("Pay start");
-            DC.Reporter.Insert("unity.api.call", "Pay");
+            DC.Reporter.Insert(MConstant.UNITY_API_CALL, "Pay");
 
             if (!this.CheckInit() || !this.CheckParams(req, callback))
             {
@@ -130,7 +130,7 @@ namespace Norbevia.UnityPay
 
         public void GetProductInfo(string channel, List<string> productList, NorbeviaGetProductCallback callback)
         {
-            DC.Reporter.Insert("unity.api.call", "GetProductInfo");
+            DC.Reporter.Insert(MConstant.UNITY_API_CALL, "GetProductInfo");
 
             if (!this.CheckInit())
             {
@@ -150,7 +150,7 @@ namespace Norbevia.UnityPay
 
         public void GetInfo(string type, APNorbeviaBasePayRequest req, NorbeviaGetInfoCallback callback)
         {
-            DC.Reporter.Insert("unity.api.call", "GetInfo_" + type);
+            DC.Reporter.Insert(MConstant.UNITY_API_CALL, "GetInfo_" + type);
 
             if (!this.CheckInit() || !this.CheckParams(req, callback))
             {
@@ -159,7 +159,7 @@ namespace Norbevia.UnityPay
 
             // Only "get_short_openid" goes to the short-openid call. Every other type value
             // fetches mp info.
-            if ("get_short_openid".Equals(type))
+            if (MConstant.MP_SHORT_OPENID.Equals(type))
             {
                 MNetManager.Instance.GetShortOpenId(req, callback);
             }
@@ -171,7 +171,7 @@ namespace Norbevia.UnityPay
 
         public void Reprovide(APNorbeviaReprovideRequest req, NorbeviaReprovideCallback callback)
         {
-            DC.Reporter.Insert("unity.api.call", "Reprovide");
+            DC.Reporter.Insert(MConstant.UNITY_API_CALL, "Reprovide");
 
             if (!this.CheckInit() || !this.CheckParams(req, callback))
             {

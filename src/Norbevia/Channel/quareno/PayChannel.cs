@@ -43,7 +43,7 @@ namespace Norbevia.Channel.quareno {
     	} 
 
 		private void CallbackError(string errMsg) { 
-			APNorbeviaResponse response = new APNorbeviaResponse("-1", errMsg);
+			APNorbeviaResponse response = new APNorbeviaResponse(APNorbeviaResultCode.RET_ERROR, errMsg);
 			Callback(response);
 		}
 
@@ -82,7 +82,7 @@ namespace Norbevia.Channel.quareno {
 						}
 					}else  {
 						ULog.LogWarning("Quareno", "Pay Failed");
-						APNorbeviaResponse response = new APNorbeviaResponse("-1", (string) payResult["msg"]);
+						APNorbeviaResponse response = new APNorbeviaResponse(APNorbeviaResultCode.RET_ERROR, (string) payResult["msg"]);
 						if(payChannel != null) {
 							payChannel.Callback(response);
 						}
