@@ -37,8 +37,7 @@ namespace NorbeviaUnityPay
             json.Add("resultMsg", new JSONString(resultMsg));
             json.Add("extra", new JSONString(extra));
             json.Add("appExtends", new JSONString(appExtends));
-			// The cast to JSONNode selects the JSONNode serialisation.
-			return ((Norbevia.Comm.JSONNode)json).ToString();
+			return json.ToString();
 		}
 		
 		public override String ToString() {

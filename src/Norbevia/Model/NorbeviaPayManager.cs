@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using NorbeviaUnityPay;
 
 using Norbevia.Channel;
@@ -15,7 +16,7 @@ namespace Norbevia.Model
 
 		ChannelHelper channelHelper = null;
 
-		System.Collections.Generic.Dictionary <int,NorbeviaOrder> orders = new System.Collections.Generic.Dictionary<int, NorbeviaOrder> ();
+		Dictionary <int,NorbeviaOrder> orders = new Dictionary<int, NorbeviaOrder> ();
 
 		int lastOrderKey = 0;
 
@@ -47,7 +48,7 @@ namespace Norbevia.Model
 
 		public void ReProvide (APNorbeviaReprovideRequest req, NorbeviaReprovideCallback callback)
 		{
-			System.Collections.Generic.List<MBaseReprovideChannel> reprovideChannels = channelHelper.GetReprovideChannel ();
+			List<MBaseReprovideChannel> reprovideChannels = channelHelper.GetReprovideChannel ();
 
 			if (reprovideChannels != null && reprovideChannels.Count > 0) 
 			{
@@ -61,14 +62,14 @@ namespace Norbevia.Model
 			} 
 			else 
 			{
-				System.Collections.Generic.Dictionary<string,string> res = new System.Collections.Generic.Dictionary<string,string>();
+				Dictionary<string,string> res = new Dictionary<string,string>();
 				res["resultCode"] = APNorbeviaResultCode.RET_ERROR;
 				res["resultMsg"] = "ReProvide Channel Is Empty.";
 				callback.OnNorbeviaReprovideFinished (res);
 			}
 		}
 
-		public void GetProductInfo (string channel, System.Collections.Generic.List<string> productList, NorbeviaGetProductCallback callback) 
+		public void GetProductInfo (string channel, List<string> productList, NorbeviaGetProductCallback callback) 
 		{
 			MBaseProductInfoChannel productInfoChannel = channelHelper.GetProductInfoChannel (channel);
 
@@ -78,7 +79,7 @@ namespace Norbevia.Model
 				productInfoChannel.StartQuery ();
 				DC.Reporter.Insert (MConstant.UNITY_ENTER_PRODUCTINFO, channel);
 			} else {
-				System.Collections.Generic.Dictionary<string,string> res = new System.Collections.Generic.Dictionary<string,string>();
+				Dictionary<string,string> res = new Dictionary<string,string>();
 				res["resultCode"] = APNorbeviaResultCode.RET_ERROR;
 				res["resultMsg"] = "GetProductInfo Channel Is Empty.";
 				callback.OnNorbeviaGetProdcut(res);
@@ -87,7 +88,7 @@ namespace Norbevia.Model
 			
 		public void GlobalLoad ()
 		{
-			System.Collections.Generic.List<MBaseGlobalLoad> loadChannel = channelHelper.GetGlobalLoadChannel ();
+			List<MBaseGlobalLoad> loadChannel = channelHelper.GetGlobalLoadChannel ();
 			if (loadChannel != null && loadChannel.Count > 0) {
 				foreach (MBaseGlobalLoad channel in loadChannel) {
 					channel.Load ();

@@ -87,10 +87,10 @@ namespace Norbevia.NetWork
 		{
 			ResultCode = (int)orderInfo ["ret"];
 			if (ResultCode == NetRetCode.OK) {
-				string encodeData = (string)orderInfo ["rsp_msg"];
+				string encodeData = orderInfo ["rsp_msg"];
 				HandleOrderData (DecryptResponseStr (encodeData));
 			} else {
-				ResultMsg = (string)orderInfo ["msg"];
+				ResultMsg = orderInfo ["msg"];
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace Norbevia.NetWork
 				if (ResultCode == NetRetCode.ERROR_1138 || ResultCode == NetRetCode.ERROR_5017) { // 支付结果未知或成功
 					HandleProvideData (provideInfo);
 				}
-				ResultMsg = (string)provideInfo ["msg"];
+				ResultMsg = provideInfo ["msg"];
 			}
 		}
 
@@ -112,13 +112,13 @@ namespace Norbevia.NetWork
 			ResultCode = (int)info ["ret"];
 			if (ResultCode == NetRetCode.OK) {
 				JSONObject mpInfo = info ["mp_info"].AsObject;
-				if (!string.IsNullOrEmpty ((string)mpInfo ["buycurrency"])) {
+				if (!string.IsNullOrEmpty (mpInfo ["buycurrency"])) {
 					MallMpInfo = mpInfo.ToString ();
 				}
 
-				InfoMsg = DecryptResponseStr ((string)info ["rsp_msg"]);
+				InfoMsg = DecryptResponseStr (info ["rsp_msg"]);
 			} else {
-				ResultMsg = (string)info ["msg"];
+				ResultMsg = info ["msg"];
 			}
 		}
 
@@ -143,7 +143,7 @@ namespace Norbevia.NetWork
 
 		void HandleProvideData (JSONObject jProvideInfo)
 		{
-			string resultInfo = DecryptResponseStr ((string)jProvideInfo ["rsp_msg"]);
+			string resultInfo = DecryptResponseStr (jProvideInfo ["rsp_msg"]);
 			JSONNode resultJson = JSON.Parse (resultInfo);
 			if (resultJson != null) {
 				VerifyRes = resultJson ["verify_res"];

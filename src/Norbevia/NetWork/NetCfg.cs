@@ -45,7 +45,7 @@ namespace Norbevia.NetWork
 						JSONObject idcNode = envNode[DC.IDC].AsObject;
 						if(idcNode!=null)
 						{
-							string domain = (string)idcNode["k_domain"];
+							string domain = idcNode["k_domain"];
 							if(!String.IsNullOrEmpty(domain))
 							{
 								idcConfig[DC.IDC] = this.CreateEnvDomain(domain);
