@@ -59,11 +59,9 @@ namespace NorbeviaUnityPay
 				int len = message.Length;
 				while(pos<len)
 				{
-					int pos1 = pos;
-					// The second argument of Substring is a length, not an end index, so the last
-					// piece is trimmed to what remains.
-					int pos2 = (pos1+maxCount) > len ? len-pos1 : maxCount;
-					Debug.Log(header+message.Substring(pos1,pos2));
+					// The last piece is trimmed to what remains.
+					int count = (pos+maxCount) > len ? len-pos : maxCount;
+					Debug.Log(header+message.Substring(pos,count));
 					pos = pos + maxCount;
 				}
 			}
