@@ -131,10 +131,7 @@ namespace Norbevia.Model
 
 		int GenerateOrderKey ()
 		{
-			if (orders != null) {
-				return ++lastOrderKey;
-			}
-			return 0;
+			return ++lastOrderKey;
 		}
 
 		void RemoveOrder (int key)
